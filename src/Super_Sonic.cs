@@ -101,10 +101,9 @@ public class Super_Sonic : Script
             Script.Wait(0);
         }
 
-        // Lists are cleared before refilling, so a repeated activation keeps only the newest
-        // handles in them.
-        PTFXhandles_heat.Clear();
-        PTFXhandles_flame.Clear();
+        // Effects of an earlier activation are removed before refilling, so a repeated activation
+        // keeps only the newest ones.
+        removePTFX();
         foreach (string b in Bones)
         {
             // GetBoneIndex returns -1 for bones the model lacks, so only exhaust bones that exist
@@ -151,14 +150,14 @@ public class Super_Sonic : Script
             if (SUPER_SONIC_BOOM_ANIMATION)
             {
                 smokeAnims();
-                Timesmoke = Environment.TickCount;
-                i_smoke++;
-                if (i_smoke >= n_smoke)
-                {
-                    smoke_effect_available = false;
-                    i_smoke = 0;
-                    Timesmoke = 0;
-                }
+            }
+            Timesmoke = Environment.TickCount;
+            i_smoke++;
+            if (i_smoke >= n_smoke)
+            {
+                smoke_effect_available = false;
+                i_smoke = 0;
+                Timesmoke = 0;
             }
         }
         // Dropping below MACH re-arms the boom, so the next crossing starts a fresh series.
@@ -234,7 +233,7 @@ public class Super_Sonic : Script
             new XElement("acceleration_multiplier", "1.0"),
             new XElement("afterburner_heat_effect_multiplier", "1.0"),
             new XElement("afterburner_min_speed", "66.67"),
-            new XElement("engine_never_shuts_down", "True"),
+            new XElement("engine_never_shuts_down", "False"),
             new XElement("cruise_control_mode", "True"),
             new XElement("max_height", "16000")
             );
@@ -380,9 +379,7 @@ public class Super_Sonic : Script
             // cruise control deceleration
             if (Game.IsControlPressed(0, GTA.Control.VehicleFlyThrottleDown) && Aircraft.Speed >= AFTERBURNER_MIN_SPEED)
             {
-                // Deceleration is gated on deployed gear, unlike the acceleration and cruise
-                // branches, which are gated on retracted gear.
-                if (ALSO_WORK_WITH_LANDING_GEAR_DOWN || Aircraft.LandingGear == VehicleLandingGear.Deployed)
+                if (ALSO_WORK_WITH_LANDING_GEAR_DOWN || Aircraft.LandingGear == VehicleLandingGear.Retracted)
                 {
                     // decrease speed as if we have a decelleration force
                     Aircraft.Speed = Vecbef.Length() - (25 * Game.LastFrameTime) * (ACCELERATION_MULTIPLIER);
@@ -538,8 +535,7 @@ public class Super_Sonic : Script
                     AircraftList.Add(Game.Player.Character.CurrentVehicle.Model.Hash.ToString());
                     addAircraftToXml(Game.Player.Character.CurrentVehicle);
                     // The new entry isn't reread, so in-memory values are reset to match the
-                    // defaults. Note that the XML entry sets engine_never_shuts_down to True while
-                    // the in-memory default is false.
+                    // defaults.
                     applyDefaultSettingValues();
                     UI.Notify("~b~Added vehicle to supported aircrafts for Super Sonic mod.");
                 }
