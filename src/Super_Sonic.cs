@@ -178,6 +178,8 @@ public class Super_Sonic : Script
         DirectSoundOut output = new DirectSoundOut();
         stream.Volume = 1.0f;
         output.Init(stream);
+        // the file and the device are released once the sound has played
+        output.PlaybackStopped += (sender, e) => { output.Dispose(); stream.Dispose(); };
         output.Play();
     }
 
@@ -187,6 +189,8 @@ public class Super_Sonic : Script
         var output = new DirectSoundOut();
         stream.Volume = 0.3f;
         output.Init(stream);
+        // the file and the device are released once the sound has played
+        output.PlaybackStopped += (sender, e) => { output.Dispose(); stream.Dispose(); };
         output.Play();
     }
 
@@ -258,7 +262,7 @@ public class Super_Sonic : Script
         ENGINE_NEVER_SHUTS_DOWN = false;
         CRUISE_CONTROL_MODE = true;
         MAX_HEIGHT = 16000f;
-        ALSO_WORK_WITH_LANDING_GEAR_DOWN = true;
+        initGeneralSettings();
     }
 
     private void applyXmlValues(Vehicle vehicle)
@@ -535,7 +539,7 @@ public class Super_Sonic : Script
                     AircraftList.Add(Game.Player.Character.CurrentVehicle.Model.Hash.ToString());
                     addAircraftToXml(Game.Player.Character.CurrentVehicle);
                     // The new entry isn't reread, so in-memory values are reset to match the
-                    // defaults.
+                    // defaults it was written with; the general settings are reread.
                     applyDefaultSettingValues();
                     UI.Notify("~b~Added vehicle to supported aircrafts for Super Sonic mod.");
                 }
