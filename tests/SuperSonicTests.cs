@@ -8,7 +8,7 @@ using GTA.Math;
 using GTA.Native;
 using Xunit;
 
-// J1: the settings file
+// the settings file
 public class SettingsTests : ScriptTest
 {
     [Fact]
@@ -40,7 +40,7 @@ public class SettingsTests : ScriptTest
     }
 }
 
-// J2: the afterburner and the rules it rests on
+// the afterburner and the rules it rests on
 public class AfterburnerTests : ScriptTest
 {
     [Fact]
@@ -127,7 +127,7 @@ public class AfterburnerTests : ScriptTest
     }
 }
 
-// J3: the sonic boom
+// the sonic boom
 public class SonicBoomTests : ScriptTest
 {
     [Fact]
@@ -166,7 +166,7 @@ public class SonicBoomTests : ScriptTest
     }
 }
 
-// J4: clean-up
+// clean-up
 public class CleanUpTests : ScriptTest
 {
     [Fact]
@@ -188,7 +188,7 @@ public class CleanUpTests : ScriptTest
     }
 }
 
-// J5: adding an aircraft
+// adding an aircraft
 public class AddAircraftTests : ScriptTest
 {
     [Fact]
