@@ -110,12 +110,11 @@ public class Super_Sonic : Script
             // get a heat effect.
             if (Aircraft.GetBoneIndex(b) != -1)
             {
-                int ptfxHandle = 0;
                 Function.Call(Hash.REQUEST_NAMED_PTFX_ASSET, "scr_mp_creator");
                 Function.Call(Hash.USE_PARTICLE_FX_ASSET, "scr_mp_creator");
                 // Effect scale is 2.5 times the per-aircraft multiplier, e.g. multiplier 1.2 gives
                 // 3.0.
-                ptfxHandle = Function.Call<int>(Hash.START_PARTICLE_FX_LOOPED_ON_ENTITY_BONE, "scr_mp_intro_plane_exhaust", Aircraft, 0, 0, 0, 180f, 0, 0, Aircraft.GetBoneIndex(b), 2.5f * AFTERBURNER_HEAT_EFFECT_MULTIPLIER, 0, 0, 0);
+                int ptfxHandle = Function.Call<int>(Hash.START_PARTICLE_FX_LOOPED_ON_ENTITY_BONE, "scr_mp_intro_plane_exhaust", Aircraft, 0, 0, 0, 180f, 0, 0, Aircraft.GetBoneIndex(b), 2.5f * AFTERBURNER_HEAT_EFFECT_MULTIPLIER, 0, 0, 0);
                 PTFXhandles_heat.Add(ptfxHandle);
             }
         }
@@ -476,8 +475,7 @@ public class Super_Sonic : Script
         {
             // Evolution is driven by the vehicle's current acceleration so the flame follows
             // throttle.
-            InputArgument[] args = { ptfxeffect, "throttle", Aircraft.Acceleration, 0 };
-            Function.Call(Hash.SET_PARTICLE_FX_LOOPED_EVOLUTION, args);
+            Function.Call(Hash.SET_PARTICLE_FX_LOOPED_EVOLUTION, ptfxeffect, "throttle", Aircraft.Acceleration, 0);
         }
 
         // Cleanup runs once per exit because Aircraft is set to null at the end; without the
